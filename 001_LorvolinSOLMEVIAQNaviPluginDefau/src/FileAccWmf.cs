@@ -3,6 +3,7 @@
 //==============================================================================
 using System.Security.Permissions;
 using Lorvolin.SOLMEVIA.QNavi.HostFunction;
+using QNaviCommon = Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon;
 
 namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 {

@@ -23,7 +23,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
     {
         string _location;
         string _className;
-        private const string PLUGINS_FOLDER = @"\plugins";
+        private const string PLUGINS_FOLDER = "plugins";
         private const string ERROR_PLUGINS_FOLDER_IS_NOT_EXIST = "plugins folder is not exist";
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
             string baseFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             //sub Folder
-            baseFolder += PLUGINS_FOLDER;
+            baseFolder = Path.Combine(baseFolder, PLUGINS_FOLDER);
 
             if (Directory.Exists(baseFolder) == false)
                 throw new ApplicationException(ERROR_PLUGINS_FOLDER_IS_NOT_EXIST + "( " + baseFolder + " )");

@@ -31,6 +31,30 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         Gif = 0x0000100, 
         /// <summary>WMF形式</summary>
         Wmf = 0x0000200, 
+        /// <summary>なし(NONEの別名)</summary>
+        None = NONE,
+        /// <summary>JPG形式(JPGの別名)</summary>
+        Jpg = JPG,
+        /// <summary>JPEG形式(JPEGの別名)</summary>
+        Jpeg = JPEG,
+        /// <summary>BMP形式(BMPの別名)</summary>
+        Bmp = BMP,
+        /// <summary>EMF形式(EMFの別名)</summary>
+        Emf = EMF,
+        /// <summary>利用不可</summary>
+        NotAvailable = 0x0010000,
+        /// <summary>読込可能</summary>
+        Read = 0x0020000,
+        /// <summary>単一ページ読込</summary>
+        SinglePageRead = 0x0040000,
+        /// <summary>単一ページ書込</summary>
+        SinglePageWrite = 0x0080000,
+        /// <summary>複数ページ読込</summary>
+        MultiPageRead = 0x0100000,
+        /// <summary>複数ページ書込</summary>
+        MultiPageWrite = 0x0200000,
+        /// <summary>ファイル名指定によるアクセス</summary>
+        FileNameAccess = 0x0400000,
         //全てのﾌｧｲﾙ形式
         ALL = 0x0FFFFFFF 
     }

@@ -67,7 +67,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
             string baseFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             //sub Folder
-            baseFolder += @"\plugins";
+            baseFolder = System.IO.Path.Combine(baseFolder, "plugins");
 
             // The folder must sit beside this assembly, not beside the running executable or the
             // working directory.

@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 
 using Lorvolin.SOLMEVIA.QNavi.HostFunction;
+using QNaviCommon = Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon;
 using Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin;
 
 namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
