@@ -460,21 +460,25 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             if (FileAccHost != null)
             {
-                FileAccHost.StartLocalMethod(methodName, value);
+                FileAccHost.StartPublicMethod(methodName, value);
             }
         }
 
-        /// <summary>
-        /// This overload, and EndPublicMethod(methodName, value), do nothing, so start entries from
-        /// these single-argument calls never reach the host log, while their end entries do.
-        /// </summary>
         protected void StartPublicMethod(string value)
         {
+            if (FileAccHost != null)
+            {
+                FileAccHost.StartPublicMethod(value);
+            }
         }
 
         //パブリックメソッドの終了を表示
         protected void EndPublicMethod(string methodName, string value)
         {
+            if (FileAccHost != null)
+            {
+                FileAccHost.EndPublicMethod(methodName, value);
+            }
         }
 
         /// <summary>
@@ -751,10 +755,10 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             for (int i = 0; i < bmpImages.Length; i++)
             {
                 //拡張子の前に５桁の番号を挿入
-                string fileName2 = Path.GetDirectoryName(fileName) 
-                        + "\\" + Path.GetFileNameWithoutExtension(fileName)
+                string fileName2 = Path.Combine(Path.GetDirectoryName(fileName), 
+                        Path.GetFileNameWithoutExtension(fileName)
                         + "." + ((int)(i + 1)).ToString("00000") 
-                        + Path.GetExtension(fileName);
+                        + Path.GetExtension(fileName));
 
                 //指定ページを保存
                 bmpImages[i].Save(fileName2, GetSaveGDIImageFormat());
@@ -779,10 +783,10 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 if (images[i].IsData() == true)
                 {
                     //拡張子の前に５桁の番号を挿入
-                    string fileName2 = Path.GetDirectoryName(fileName) 
-                            + "\\" + Path.GetFileNameWithoutExtension(fileName) + "."
+                    string fileName2 = Path.Combine(Path.GetDirectoryName(fileName), 
+                            Path.GetFileNameWithoutExtension(fileName) + "."
                             + ((int)(i + 1)).ToString("00000") 
-                            + Path.GetExtension(fileName);
+                            + Path.GetExtension(fileName));
 
                     //指定ページを保存
                     images[i].GetData().Save(fileName2, GetSaveGDIImageFormat());
@@ -845,11 +849,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                     if (retrieveArgs.Image != null)
                     {
                         //拡張子の前に５桁の番号を挿入
-                        string fileName2 = Path.GetDirectoryName(fileName) 
-                                + "\\" + Path.GetFileNameWithoutExtension(fileName) 
+                        string fileName2 = Path.Combine(Path.GetDirectoryName(fileName), 
+                                Path.GetFileNameWithoutExtension(fileName) 
                                 + "." 
                                 + ((int)pageCount).ToString("00000") 
-                                + Path.GetExtension(fileName);
+                                + Path.GetExtension(fileName));
                         //指定ページを保存
                         retrieveArgs.Image.Save(fileName2, GetSaveGDIImageFormat());
                         // HasMorePage keeps the loop going to the next number; once it is false

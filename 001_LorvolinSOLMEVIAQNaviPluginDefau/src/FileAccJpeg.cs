@@ -152,9 +152,9 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 					// names are overwritten.
 					for (int i = 0; i < bmpImages.Length; i++)
 					{
-						string saveFileName = Path.GetDirectoryName(fileName) +
-							"\\" + Path.GetFileNameWithoutExtension(fileName) + "." +
-							(i+1).ToString("00000") + Path.GetExtension(fileName);
+						string saveFileName = Path.Combine(Path.GetDirectoryName(fileName),
+							Path.GetFileNameWithoutExtension(fileName) + "." +
+							(i+1).ToString("00000") + Path.GetExtension(fileName));
 						bmpImages[i].Save(saveFileName, jpegEncoder, encoderParams);
 					}
 				
@@ -167,6 +167,22 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 				
 			}
 			return FileSaveReturn.Cancel;
+		}
+		/// <summary>
+		/// ファイル保存
+		/// </summary>
+		/// <param name="images">保存対象データ</param>
+		/// <param name="fileName">保存先パス</param>
+		/// <returns>SaveFiles(ref Bitmap[], string) と同じ。データの無い画像があればFileSaveReturn.Error</returns>
+		public override FileSaveReturn SaveFiles( SaveImageParam[] images, string fileName )
+		{
+			Bitmap[] tmp = new Bitmap[images.Length];
+			for( int i = 0; i < images.Length; i++ )
+			{
+				if( !images[i].IsData() ) return FileSaveReturn.Error;
+				tmp[i] = images[i].GetData();
+			}
+			return SaveFiles( ref tmp, fileName );
 		}
 	}
 }

@@ -111,6 +111,37 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             }
         }
         /// <summary>
+        /// This method saves image in the TIFF file format by one page.
+        /// </summary>
+        /// <param name="image">a save target data</param>
+        /// <param name="fileName">a save path</param>
+        /// <returns>as SaveFile(ref Bitmap, string); FileSaveReturn.Error when image has no data</returns>
+        public override FileSaveReturn SaveFile(SaveImageParam image, string fileName)
+        {
+            if (image.IsData())
+            {
+                Bitmap tmp = image.GetData();
+                return SaveFile(ref tmp, fileName);
+            }
+            return FileSaveReturn.Error;
+        }
+        /// <summary>
+        /// This method saves image in the TIFF file format by all page.
+        /// </summary>
+        /// <param name="images">save target data</param>
+        /// <param name="fileName">save path</param>
+        /// <returns>as SaveFiles(ref Bitmap[], string); FileSaveReturn.Error when an image has no data</returns>
+        public override FileSaveReturn SaveFiles(SaveImageParam[] images, string fileName)
+        {
+            Bitmap[] tmp = new Bitmap[images.Length];
+            for (int i = 0; i < images.Length; i++)
+            {
+                if (!images[i].IsData()) return FileSaveReturn.Error;
+                tmp[i] = images[i].GetData();
+            }
+            return SaveFiles(ref tmp, fileName);
+        }
+        /// <summary>
         /// This method saves image in the TIFF file format by all page.
         /// </summary>
         /// <param name="bmpImages">save target data</param>
@@ -177,7 +208,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                         // the extension, e.g. "c:\out\doc.tif" with i = 2 gives
                         // "c:\out\doc.00003.tif"; a single image keeps the name as given.
                         string saveFileName = bmpImages.Length != 1 ?
-                            Path.GetDirectoryName(fileName) + "\\" + Path.GetFileNameWithoutExtension(fileName) + "." + (i + 1).ToString("00000") + Path.GetExtension(fileName) : fileName;
+                            Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "." + (i + 1).ToString("00000") + Path.GetExtension(fileName)) : fileName;
                         bmpImages[i].Save(saveFileName, tiffEncoder, encoderParams);
                     }
                 }
@@ -297,7 +328,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                                 , e.Image.PixelFormat, jpgQualty, TIFF_PAGE_TYPE.SinglePage);
                             // Numbers follow the loop counter and start at 1, so "doc.tif" gives
                             // "doc.00001.tif", "doc.00002.tif" and so on.
-                            string saveFileName = Path.GetDirectoryName(fileName) + "\\" + Path.GetFileNameWithoutExtension(fileName) + "." + (ii).ToString("00000") + Path.GetExtension(fileName);
+                            string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "." + (ii).ToString("00000") + Path.GetExtension(fileName));
                             e.Image.Save(saveFileName, tiffEncoder, encoderParams);
                             e.Image.Dispose();
                             if (!e.HasMorePage) { ret = FileSaveReturn.OK; break; }
@@ -309,9 +340,8 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                         ret = FileSaveReturn.Error;
                     }
                 }
-                // The OK is returned whatever ret holds, so cancel and error results from either
-                // branch never reach the caller.
-                return FileSaveReturn.OK;
+                // ret holds the result of either branch: OK, Cancel or Error.
+                return ret;
             }
             else
             {

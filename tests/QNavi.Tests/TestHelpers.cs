@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon;
@@ -48,6 +50,82 @@ namespace QNavi.Tests
         public static IFileAccess ByClass(string className, IFileAccessHost host = null)
         {
             return Create(host).Single(p => p.GetType().Name == className);
+        }
+
+        public static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "qnavi-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static string Data(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(Plugins).Assembly.Location), "data", name);
+        }
+
+        public static Bitmap Page(int width, int height, Color color)
+        {
+            var bmp = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(bmp))
+                g.Clear(color);
+            return bmp;
+        }
+
+        /// <summary>
+        /// Hands the pages to a plug-in's save events in order, recording every event raised.
+        /// </summary>
+        public static List<string> FeedPages(IFileAccess plugin, params Image[] pages)
+        {
+            var events = new List<string>();
+            int next = 0;
+            plugin.StartSaveImageEvent += (s, e) => events.Add("Start");
+            plugin.QuerySaveImageEvent += (s, e) => events.Add("Query");
+            plugin.RetrieveSaveImageEvent += (s, e) =>
+            {
+                events.Add("Retrieve");
+                e.Image = next < pages.Length ? pages[next] : null;
+                next++;
+                e.HasMorePage = next < pages.Length;
+            };
+            plugin.EndSaveImageEvent += (s, e) => events.Add("End:" + e.Return);
+            return events;
+        }
+    }
+
+    /// <summary>
+    /// Answers a plug-in's option dialog from the test thread: a timer, running in the dialog's own
+    /// message loop, finds the open form, lets the test set its controls, then clicks a button.
+    /// </summary>
+    sealed class DialogAnswer : IDisposable
+    {
+        readonly Timer _timer = new Timer { Interval = 50 };
+        public bool Shown;
+
+        public DialogAnswer(string formName, string button, Action<Form> choose = null)
+        {
+            _timer.Tick += (s, e) =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == formName && f.Visible);
+                if (dlg == null)
+                    return;
+                _timer.Stop();
+                Shown = true;
+                if (choose != null)
+                    choose(dlg);
+                Get<Button>(dlg, button).PerformClick();
+            };
+            _timer.Start();
+        }
+
+        public static T Get<T>(Form dlg, string name) where T : Control
+        {
+            return (T)dlg.Controls.Find(name, true).Single();
+        }
+
+        public void Dispose()
+        {
+            _timer.Dispose();
         }
     }
 }
