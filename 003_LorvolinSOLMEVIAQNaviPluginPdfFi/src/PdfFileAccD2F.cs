@@ -154,8 +154,25 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
         
         public override QNaviCommon.FileSaveReturn SaveFilesUseEvent(string fileName)
         {
-            // Default settings: MMR for mono, JPEG for colour, quality 80.
-            return SaveFilesUseEvent(fileName, new FileAccPdfParam(80));
+            // The settings come from the PDF option dialog; Cancel there asks for no page.
+            SavePdfDlg saveDlg = new SavePdfDlg(true, true);
+            if (saveDlg.ShowDialog() != DialogResult.OK)
+            {
+                return QNaviCommon.FileSaveReturn.Cancel;
+            }
+            FileAccPdfParam.CompressionType mono;
+            switch (saveDlg.MonoCompression)
+            {
+                case EncoderValue.CompressionCCITT4: mono = FileAccPdfParam.CompressionType.mono_mmr; break;
+                case EncoderValue.CompressionCCITT3: mono = FileAccPdfParam.CompressionType.mono_mh; break;
+                case EncoderValue.CompressionLZW: mono = FileAccPdfParam.CompressionType.mono_lzw; break;
+                default: mono = FileAccPdfParam.CompressionType.RAW; break;
+            }
+            // The JPEG entry of the dialog carries ColorTypeCMYK.
+            FileAccPdfParam param = new FileAccPdfParam(saveDlg.ColorCompression == EncoderValue.ColorTypeCMYK
+                ? FileAccPdfParam.CompressionType.color_jpeg : FileAccPdfParam.CompressionType.RAW, mono);
+            param.JpegCompressibility = saveDlg.jpgQualty;
+            return SaveFilesUseEvent(fileName, param);
         }
 
         public QNaviCommon.FileSaveReturn SaveFilesUseEvent(string fileName, FileAccPdfParam param)
@@ -219,8 +236,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                         // 画像保存
                         var tmpImageFileName = Path.GetTempFileName();
                         // Every page goes to the converter as a JPEG temp file, whatever the
-                        // source pixel format.
-                        argImage.Image.Save(tmpImageFileName, ImageFormat.Jpeg);
+                        // source pixel format; a landscape page is turned upright first.
+                        using (Bitmap portrait = getPortraitImage(argImage.Image, argImage.IsLandscape))
+                        {
+                            portrait.Save(tmpImageFileName, ImageFormat.Jpeg);
+                        }
                         // The bool result from the native write is not checked, so a failed page
                         // does not change the return value.
                         D2FWritePageFileToFile(intPtr, tmpImageFileName);

@@ -17,7 +17,7 @@ namespace QNavi.Tests
 
             IFileAccess[] plugins = Plugins.Create(host);
             var names = plugins.Select(p => p.GetType().Name).ToArray();
-            foreach (var cls in new[] { "FileAccBmp", "FileAccEmf", "FileAccExif", "FileAccGif", "FileAccJpeg", "FileAccTiff", "FileAccWmf" })
+            foreach (var cls in new[] { "FileAccBmp", "FileAccEmf", "FileAccExif", "FileAccGif", "FileAccJpeg", "FileAccTiff", "FileAccWmf", "PdfFileAccD2F" })
                 Assert.Contains(cls, names);
             Assert.All(plugins, p => Assert.Same(host, p.FileAccHost));
 
@@ -51,15 +51,17 @@ namespace QNavi.Tests
             // FileAccBase has no filters at all: it is left out of both strings and of the index count.
             Assert.Contains(plugins, p => p.SaveFileFilters == null);
 
+            // The plug-in DLLs are found in directory order, so only the sets are compared.
             string open = FileAccessInfo.GetOpenFileDialogFilter(plugins);
-            Assert.StartsWith("イメージ(*.BMP;", open);
-            Assert.Contains(";*.TIF,*.TIFF;", open);
-            Assert.Contains("|*.BMP;", open);
+            string patterns = open.Substring(open.IndexOf('|') + 1);
+            Assert.Equal("イメージ(" + patterns + ")|" + patterns, open);
+            Assert.Equal(new[] { "*.BMP", "*.EMF", "*.EXIF", "*.GIF", "*.JPG,*.JPEG", "*.PDF", "*.TIF,*.TIFF", "*.WMF" },
+                patterns.Split(';').OrderBy(p => p, StringComparer.Ordinal));
 
             string save = FileAccessInfo.GetSaveFileDialogFilter(plugins);
             string[] parts = save.Split('|');
-            Assert.Equal("Bitmap image file(*.bmp)", parts[0]);
-            Assert.Equal("*.BMP", parts[1]);
+            Assert.Equal(16, parts.Length);
+            Assert.Contains("Bitmap image file(*.bmp)|*.BMP|", save + "|");
 
             // Index n is the (n+1)th pair of the save filter string.
             for (int i = 0; i < parts.Length / 2; i++)
