@@ -271,13 +271,16 @@ namespace QNavi.Tests
                 Assert.Equal(FileSaveReturn.SaveCancel, tiff.SaveFilesUseEvent(Path.Combine(dir, "b.tif")));
             Assert.Equal(1, asked);
 
-            // Multi-page with no image at all: nothing to flush, so the save fails and the host's log gets the exception.
-            IFileAccess empty = Plugins.ByClass("FileAccTiff", host);
-            empty.RetrieveSaveImageEvent += (s, e) => e.HasMorePage = false;
-            using (new DialogAnswer("SaveTiffDlg", "btnOK"))
-                Assert.Equal(FileSaveReturn.SaveError, empty.SaveFilesUseEvent(Path.Combine(dir, "c.tif")));
-            Assert.Contains("StackTrace(NullReferenceException)", host.Calls);
             Assert.Empty(Directory.GetFiles(dir));
+
+            // Multi-page: libgdiplus has no Image.SaveAdd, so the first page is written, the append fails,
+            // and the save reports that failure, with the exception in the host's log.
+            IFileAccess multi = Plugins.ByClass("FileAccTiff", host);
+            Plugins.FeedPages(multi, Plugins.Page(3, 3, Color.Red), Plugins.Page(4, 4, Color.Blue));
+            using (new DialogAnswer("SaveTiffDlg", "btnOK"))
+                Assert.Equal(FileSaveReturn.SaveError, multi.SaveFilesUseEvent(Path.Combine(dir, "c.tif")));
+            Assert.Contains("StackTrace(NotImplementedException)", host.Calls);
+            Assert.Equal(1, FrameCount(Path.Combine(dir, "c.tif")));
         }
 
         [Fact]
