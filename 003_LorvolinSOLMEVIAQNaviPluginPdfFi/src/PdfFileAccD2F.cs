@@ -188,12 +188,6 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
             // 保存ファイルを開く
             try
             {
-                // An existing target is deleted up front because File.Copy in the finally block
-                // does not overwrite; if the save then fails, the old file is already gone.
-                if (File.Exists(fileName))
-                {
-                    File.Delete(fileName);
-                }
                 // The native file is opened on the temp path, not on fileName; the result is
                 // copied to fileName only after D2FCloseFile succeeds. Mono compression goes as
                 // comp1, while JPEG quality is passed for both comp8 and comp24.
@@ -241,9 +235,8 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                         {
                             portrait.Save(tmpImageFileName, ImageFormat.Jpeg);
                         }
-                        // The bool result from the native write is not checked, so a failed page
-                        // does not change the return value.
-                        D2FWritePageFileToFile(intPtr, tmpImageFileName);
+                        // A page the converter fails to write ends the save with Error.
+                        bool written = D2FWritePageFileToFile(intPtr, tmpImageFileName);
 
                         // The plugin disposes the bitmap the host handed over, so the host must
                         // not use argImage.Image after this event.
@@ -251,6 +244,12 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
 
                         // JPEG保存した temp ファイルを消しておく
                         File.Delete(tmpImageFileName);
+                        if (!written)
+                        {
+                            _errMsg = SaveFilesEvent.ERRMSG_DialogUnknownErr;
+                            fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+                            break;
+                        }
 
                         // 次ページに進む
                         if (!argImage.HasMorePage)
@@ -265,6 +264,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                     {
                         _errMsg = SaveFilesEvent.ERRMSG_DialogNoImage;
                         fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+                        break;
                     }
                 }
             }
@@ -276,14 +276,22 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
             }
             finally
             {
-                // Close and copy run only when the open succeeded. If D2FCloseFile returns false
-                // the temp file is deleted and fileName is left absent, yet the return value is
-                // not changed by that failure.
+                // Close and copy run only when the open succeeded. An existing fileName is
+                // replaced only by a save that succeeded and closed; otherwise it is left as it
+                // was and the result is Error.
                 if (intPtr != IntPtr.Zero)
                 {
-                    if (D2FCloseFile(intPtr))
+                    if (D2FCloseFile(intPtr) && fileSaveReturnVal == QNaviCommon.FileSaveReturn.Success)
                     {
+                        if (File.Exists(fileName))
+                        {
+                            File.Delete(fileName);
+                        }
                         File.Copy(tmpFileName, fileName);
+                    }
+                    else
+                    {
+                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
                     }
                     File.Delete(tmpFileName);
                 }

@@ -67,14 +67,17 @@ namespace QNavi.Tests
         }
 
         [Fact]
-        public void NullImageFromHostIsAnError()
+        public void NullImageFromHostIsAnErrorAndKeepsTheOlderFile()
         {
             string file = Path.Combine(Plugins.TempDir(), "none.pdf");
+            File.WriteAllText(file, "an older file");
             IFileAccess pdf = Plugins.ByClass("PdfFileAccD2F");
             var events = Plugins.FeedPages(pdf);
             using (new DialogAnswer("SavePdfDlg", "btnOK"))
                 Assert.Equal(FileSaveReturn.SaveError, pdf.SaveFilesUseEvent(file));
             Assert.Equal("End:" + FileSaveReturn.SaveError, events.Last());
+            // A failed save leaves the file that was there before.
+            Assert.Equal("an older file", File.ReadAllText(file));
         }
 
         [Fact]
