@@ -74,7 +74,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 		/// <returns>正常終了の場合はFileSaveReturn.OK 非正常終了はFileSaveReturn.Cancel 異常終了はFileSaveReturn.Error</returns>
 		public override FileSaveReturn SaveFile(ref Bitmap bmpImage,string fileName)
 		{
-			SaveJpegDlg saveDlg = new SaveJpegDlg();
+			using SaveJpegDlg saveDlg = new SaveJpegDlg();
 			if (saveDlg.ShowDialog() == DialogResult.OK)
 			{
 				try
@@ -130,7 +130,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 		/// <returns>正常終了の場合はFileSaveReturn.OK 非正常終了はFileSaveReturn.Cancel 異常終了はFileSaveReturn.Error</returns>
         public override FileSaveReturn SaveFiles(ref Bitmap[] bmpImages, string fileName)
 		{
-			SaveJpegDlg saveDlg = new SaveJpegDlg();
+			using SaveJpegDlg saveDlg = new SaveJpegDlg();
 			if (saveDlg.ShowDialog() == DialogResult.OK)
 			{
 				try

@@ -87,7 +87,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
               isColor = true;
             }
 
-            SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
+            using SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
             saveDlg.MultiPageFlag = false;
             if (saveDlg.ShowDialog() == DialogResult.OK)
             {
@@ -162,7 +162,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
               }
             }
 
-            SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
+            using SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
             // Only more than one image can be saved as a single multi-page file; a single image is
             // always written on its own.
             saveDlg.MultiPageFlag = bmpImages.Length>1 ? true : false;
@@ -232,7 +232,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             bool isMono = true;
             bool isColor = true;
 
-            SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
+            using SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
             saveDlg.MultiPageFlag = true;
             if (saveDlg.ShowDialog() == DialogResult.OK)
             {
@@ -288,14 +288,15 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 
                             if (!e.HasMorePage) { ret = FileSaveReturn.OK; break; }
                         }
-                        // The flush also runs after a cancel; if no image ever arrived, img is
-                        // still null here and the exception is handled by the catch below.
+                        // The flush also runs after a cancel, to close the pages written so far; if
+                        // no image ever arrived, img is still null here and the exception is
+                        // handled by the catch below.
                         encoderParams = new EncoderParameters(1);
                         encoderParams.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.Flush);
                         img.SaveAdd(encoderParams);
-                        // Success is set after the flush whatever the loop set, so a cancel from
-                        // inside the loop does not survive to this point.
-                        ret = FileSaveReturn.OK;
+                        // A cancel from inside the loop is kept; any other end is a success once
+                        // the file is closed.
+                        if (ret != FileSaveReturn.Cancel) ret = FileSaveReturn.OK;
                     }
                     catch (System.Exception ex)
                     {
@@ -374,6 +375,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 			Image b = Image.FromFile(_filename);
 			FrameDimension fd = new FrameDimension(b.FrameDimensionsList[0]);
 			_pageCount = b.GetFrameCount(fd);
+			b.Dispose();
 		}
 		/// <summary>
 		/// Get the page specified from the file which is specified by open file.

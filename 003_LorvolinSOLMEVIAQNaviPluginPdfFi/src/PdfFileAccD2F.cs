@@ -155,7 +155,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
         public override QNaviCommon.FileSaveReturn SaveFilesUseEvent(string fileName)
         {
             // The settings come from the PDF option dialog; Cancel there asks for no page.
-            SavePdfDlg saveDlg = new SavePdfDlg(true, true);
+            using SavePdfDlg saveDlg = new SavePdfDlg(true, true);
             if (saveDlg.ShowDialog() != DialogResult.OK)
             {
                 return QNaviCommon.FileSaveReturn.Cancel;
