@@ -213,7 +213,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                 OnStartSaveImageEvent(new QNaviCommon.StartSaveImageEventArgs());
 
                 // Pages are requested at most 999 times; if the host keeps reporting more pages,
-                // the loop ends there and fileSaveReturnVal keeps whatever the last pass set.
+                // the loop ends there with Error and fileName is not written.
                 for(int pageNumber=1; pageNumber <= 999; ++pageNumber){
                     OnQuerySaveImageEvent(new QNaviCommon.QuerySaveImageEventArgs());
                     // ここで画像取得
