@@ -283,11 +283,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                 {
                     if (D2FCloseFile(intPtr) && fileSaveReturnVal == QNaviCommon.FileSaveReturn.Success)
                     {
-                        if (File.Exists(fileName))
-                        {
-                            File.Delete(fileName);
-                        }
-                        File.Copy(tmpFileName, fileName);
+                        File.Copy(tmpFileName, fileName, true);
                     }
                     else
                     {
