@@ -31,16 +31,6 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         Gif = 0x0000100, 
         /// <summary>WMF形式</summary>
         Wmf = 0x0000200, 
-        /// <summary>なし(NONEの別名)</summary>
-        None = NONE,
-        /// <summary>JPG形式(JPGの別名)</summary>
-        Jpg = JPG,
-        /// <summary>JPEG形式(JPEGの別名)</summary>
-        Jpeg = JPEG,
-        /// <summary>BMP形式(BMPの別名)</summary>
-        Bmp = BMP,
-        /// <summary>EMF形式(EMFの別名)</summary>
-        Emf = EMF,
         /// <summary>利用不可</summary>
         NotAvailable = 0x0010000,
         /// <summary>読込可能</summary>

@@ -10,15 +10,6 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// <summary>
         /// Implicitly 2.
         /// </summary>
-        SaveError,
-        /// <summary>保存出来た(SaveOKの別名)</summary>
-        E_OK = SaveOK,
-        OK = SaveOK,
-        Success = SaveOK,
-        /// <summary>キャンセルされた(SaveCancelの別名)</summary>
-        Cancel = SaveCancel,
-        /// <summary>保存出来なかった(SaveErrorの別名)</summary>
-        Error = SaveError,
-        E_NotSetimage = SaveError
+        SaveError
     }
 }

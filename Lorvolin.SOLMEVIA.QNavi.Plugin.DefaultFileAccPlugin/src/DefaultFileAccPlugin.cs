@@ -330,7 +330,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             get
             {
-                return (FileAccessType.None);
+                return (FileAccessType.NONE);
             }
         }
 
@@ -338,7 +338,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             get
             {
-                return (FileAccessType.None);
+                return (FileAccessType.NONE);
             }
         }
 
@@ -423,29 +423,29 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         //  bitmap保存
         virtual public FileSaveReturn SaveFile(ref Bitmap bmpImage, string fileName)
         {
-            // The base class saves nothing and reports E_NotSetimage; the Flag and type properties
-            // likewise default to off or None until a subclass overrides them.
-            return (FileSaveReturn.E_NotSetimage);
+            // The base class saves nothing and reports SaveError; the Flag and type properties
+            // likewise default to off or NONE until a subclass overrides them.
+            return (FileSaveReturn.SaveError);
         }
 
         virtual public FileSaveReturn SaveFile(SaveImageParam image, string fileName)
         {
-            return (FileSaveReturn.E_NotSetimage);
+            return (FileSaveReturn.SaveError);
         }
 
         virtual public FileSaveReturn SaveFiles(ref Bitmap[] bmpImages, string fileName)
         {
-            return (FileSaveReturn.E_NotSetimage);
+            return (FileSaveReturn.SaveError);
         }
 
         virtual public FileSaveReturn SaveFiles(SaveImageParam[] images, string fileName)
         {
-            return (FileSaveReturn.E_NotSetimage);
+            return (FileSaveReturn.SaveError);
         }
 
         virtual public FileSaveReturn SaveFilesUseEvent(string fileName)
         {
-            return (FileSaveReturn.E_NotSetimage);
+            return (FileSaveReturn.SaveError);
         }
 
         virtual public void CloseFile()
@@ -710,11 +710,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 // The format comes from WriteFileType, not from the extension of fileName, so a
                 // ".jpg" name still receives BMP data from the BMP plugin.
                 bmpImage.Save(fileName, GetSaveGDIImageFormat());
-                result = FileSaveReturn.E_OK;
+                result = FileSaveReturn.SaveOK;
             }
             else
             {
-                result = FileSaveReturn.E_NotSetimage;
+                result = FileSaveReturn.SaveError;
             }
             EndPublicMethod(null);
             return (result);
@@ -732,11 +732,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             {
                 Bitmap bmpImage = image.GetData();
                 bmpImage.Save(fileName, GetSaveGDIImageFormat());
-                result = FileSaveReturn.E_OK;
+                result = FileSaveReturn.SaveOK;
             }
             else
             {
-                result = FileSaveReturn.E_NotSetimage;
+                result = FileSaveReturn.SaveError;
             }
             EndPublicMethod(null);
             return (result);
@@ -764,7 +764,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 bmpImages[i].Save(fileName2, GetSaveGDIImageFormat());
             }
             EndPublicMethod(null);
-            return (FileSaveReturn.E_OK);
+            return (FileSaveReturn.SaveOK);
         }
 
         //SaveImageParamで複数ページ保存
@@ -773,11 +773,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             StartPublicMethod("images.Count = " + images.Length + 
                 ", fileName = " + ((fileName != null) ? fileName : ""));
 
-            FileSaveReturn result = FileSaveReturn.E_NotSetimage;
+            FileSaveReturn result = FileSaveReturn.SaveError;
 
             // Pages are numbered by array position. The first entry without data stops the loop,
             // so later pages are not written, while earlier files stay on disk. An empty array
-            // returns E_NotSetimage, not E_OK.
+            // returns SaveError, not SaveOK.
             for (int i = 0; i < images.Length; i++)
             {
                 if (images[i].IsData() == true)
@@ -790,13 +790,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 
                     //指定ページを保存
                     images[i].GetData().Save(fileName2, GetSaveGDIImageFormat());
-                    // The result reflects only the last page processed; E_OK means every page up
+                    // The result reflects only the last page processed; SaveOK means every page up
                     // to the end had data.
-                    result = FileSaveReturn.E_OK;
+                    result = FileSaveReturn.SaveOK;
                 }
                 else
                 {
-                    result = FileSaveReturn.E_NotSetimage;
+                    result = FileSaveReturn.SaveError;
                     break;
                 }
             }
@@ -809,7 +809,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             StartPublicMethod("fileName = " + ((fileName != null) ? fileName : ""));
 
-            FileSaveReturn result = FileSaveReturn.E_NotSetimage;
+            FileSaveReturn result = FileSaveReturn.SaveError;
             RetrieveSaveImageEventArgs retrieveArgs 
                 = new RetrieveSaveImageEventArgs();
 
@@ -833,18 +833,18 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                     //ハンドラから画像の取得
                     OnRetrieveSaveImageEvent(retrieveArgs);
 
-                    // Cancel ends the run with E_OK, not an error, and pages already written stay
+                    // Cancel ends the run with SaveOK, not an error, and pages already written stay
                     // on disk.
                     if (retrieveArgs.Canceled == true)
                     {
                         //キャンセルされたら終了
-                        result = FileSaveReturn.E_OK;
+                        result = FileSaveReturn.SaveOK;
                         break;
                     }
 
                     // A page whose Image is null does not stop the loop; it records the error and
                     // asks again for the same page number, so the run ends only on cancel, a final
-                    // page, or the page limit. If the limit is reached this way, E_NotSetimage is
+                    // page, or the page limit. If the limit is reached this way, SaveError is
                     // returned.
                     if (retrieveArgs.Image != null)
                     {
@@ -857,18 +857,18 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                         //指定ページを保存
                         retrieveArgs.Image.Save(fileName2, GetSaveGDIImageFormat());
                         // HasMorePage keeps the loop going to the next number; once it is false
-                        // after a saved page, the run ends with E_OK.
+                        // after a saved page, the run ends with SaveOK.
                         if (retrieveArgs.HasMorePage == true)
                         {
                             continue;
                         }
-                        result = FileSaveReturn.E_OK;
+                        result = FileSaveReturn.SaveOK;
                         break;
                     }
                     else
                     {
                         _errMsg = ERRMSG_DialogNoImage;
-                        result = FileSaveReturn.E_NotSetimage;
+                        result = FileSaveReturn.SaveError;
                     }
                 }
                 // The end event is raised only on the normal path; if a handler or Save throws,
@@ -879,7 +879,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             {
                 StackTrace(objException);
                 _errMsg = ERRMSG_DialogUnknownErr;
-                result = FileSaveReturn.E_NotSetimage;
+                result = FileSaveReturn.SaveError;
             }
 
             EndPublicMethod(null);
@@ -928,22 +928,22 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         //データタイプから一致するImageFormatを生成
         protected ImageFormat GetSaveGDIImageFormat()
         {
-            // This depends on the subclass's WriteFileType. The base type returns None, which
+            // This depends on the subclass's WriteFileType. The base type returns NONE, which
             // falls through to null, and Image.Save then fails, so every saving subclass must
             // override WriteFileType.
             switch (WriteFileType)
             {
-                case FileAccessType.Bmp : 
+                case FileAccessType.BMP : 
                     return (ImageFormat.Bmp);
-            case FileAccessType.Emf : 
+            case FileAccessType.EMF : 
                 return (ImageFormat.Emf);
             case FileAccessType.Exif : 
                 return (ImageFormat.Exif);
             case FileAccessType.Gif : 
                 return (ImageFormat.Gif);
-            case FileAccessType.Jpeg : 
+            case FileAccessType.JPEG : 
                 return (ImageFormat.Jpeg);
-            case FileAccessType.Jpg : 
+            case FileAccessType.JPG : 
                 return (ImageFormat.Jpeg);
             case FileAccessType.Tiff : 
                 return (ImageFormat.Tiff);
@@ -997,7 +997,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             get
             {
-                return (FileAccessType.Bmp);
+                return (FileAccessType.BMP);
             }
         }
     
@@ -1005,7 +1005,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             get
             {
-                return (FileAccessType.Bmp);
+                return (FileAccessType.BMP);
             }
         }
     }

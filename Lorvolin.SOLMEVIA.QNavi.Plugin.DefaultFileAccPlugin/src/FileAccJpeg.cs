@@ -71,7 +71,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 		/// </summary>
 		/// <param name="bmpImage">保存対象データ</param>
 		/// <param name="fileName">保存先パス</param>
-		/// <returns>正常終了の場合はFileSaveReturn.OK 非正常終了はFileSaveReturn.Cancel 異常終了はFileSaveReturn.Error</returns>
+		/// <returns>正常終了の場合はFileSaveReturn.SaveOK 非正常終了はFileSaveReturn.SaveCancel 異常終了はFileSaveReturn.SaveError</returns>
 		public override FileSaveReturn SaveFile(ref Bitmap bmpImage,string fileName)
 		{
 			using SaveJpegDlg saveDlg = new SaveJpegDlg();
@@ -92,7 +92,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 
 					bmpImage.Save(fileName, jpegEncoder, encoderParams);
 				
-					return FileSaveReturn.OK;
+					return FileSaveReturn.SaveOK;
 				}
 				catch(Exception)
 				{
@@ -100,7 +100,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 				}
 				
 			}
-			return FileSaveReturn.Cancel;
+			return FileSaveReturn.SaveCancel;
 
 		}
 		/// <summary>
@@ -108,7 +108,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 		/// </summary>
 		/// <param name="image">保存対象データ</param>
 		/// <param name="fileName">保存先フルパス</param>
-		/// <returns>正常終了の場合はFileSaveReturn.OK 非正常終了はFileSaveReturn.Cancel 異常終了はFileSaveReturn.Error</returns>
+		/// <returns>正常終了の場合はFileSaveReturn.SaveOK 非正常終了はFileSaveReturn.SaveCancel 異常終了はFileSaveReturn.SaveError</returns>
 		public override FileSaveReturn SaveFile( SaveImageParam image, string fileName )
 		{
 			// With no data there is nothing to save and Error is returned without showing the
@@ -120,14 +120,14 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 				// if the reference changes.
 				return SaveFile( ref tmp, fileName );
 			}
-			return FileSaveReturn.Error;
+			return FileSaveReturn.SaveError;
 		}
 		/// <summary>
 		/// ファイル保存　保存メソッドを持つ場合は上書き
 		/// </summary>
 		/// <param name="bmpImages">保存対象データ</param>
 		/// <param name="fileName">保存先パス</param>
-		/// <returns>正常終了の場合はFileSaveReturn.OK 非正常終了はFileSaveReturn.Cancel 異常終了はFileSaveReturn.Error</returns>
+		/// <returns>正常終了の場合はFileSaveReturn.SaveOK 非正常終了はFileSaveReturn.SaveCancel 異常終了はFileSaveReturn.SaveError</returns>
         public override FileSaveReturn SaveFiles(ref Bitmap[] bmpImages, string fileName)
 		{
 			using SaveJpegDlg saveDlg = new SaveJpegDlg();
@@ -158,7 +158,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 						bmpImages[i].Save(saveFileName, jpegEncoder, encoderParams);
 					}
 				
-					return FileSaveReturn.OK;
+					return FileSaveReturn.SaveOK;
 				}
 				catch(Exception)
 				{
@@ -166,20 +166,20 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 				}
 				
 			}
-			return FileSaveReturn.Cancel;
+			return FileSaveReturn.SaveCancel;
 		}
 		/// <summary>
 		/// ファイル保存
 		/// </summary>
 		/// <param name="images">保存対象データ</param>
 		/// <param name="fileName">保存先パス</param>
-		/// <returns>SaveFiles(ref Bitmap[], string) と同じ。データの無い画像があればFileSaveReturn.Error</returns>
+		/// <returns>SaveFiles(ref Bitmap[], string) と同じ。データの無い画像があればFileSaveReturn.SaveError</returns>
 		public override FileSaveReturn SaveFiles( SaveImageParam[] images, string fileName )
 		{
 			Bitmap[] tmp = new Bitmap[images.Length];
 			for( int i = 0; i < images.Length; i++ )
 			{
-				if( !images[i].IsData() ) return FileSaveReturn.Error;
+				if( !images[i].IsData() ) return FileSaveReturn.SaveError;
 				tmp[i] = images[i].GetData();
 			}
 			return SaveFiles( ref tmp, fileName );

@@ -75,7 +75,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         /// </summary>
         /// <param name="bmpImage">a save target data</param>
         /// <param name="fileName">a save path</param>
-        /// <returns>if normal end type is of FileSaveReturn.OK, non normal is of FileSaveReturn.Cancel, abnormal end is of FileSaveReturn.Error</returns>
+        /// <returns>if normal end type is of FileSaveReturn.SaveOK, non normal is of FileSaveReturn.SaveCancel, abnormal end is of FileSaveReturn.SaveError</returns>
         public override FileSaveReturn SaveFile(ref Bitmap bmpImage,string fileName)
         {
             //-----判定-----
@@ -103,11 +103,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 // The dialog's page setting is not consulted, so this always writes exactly one
                 // page.
                 bmpImage.Save(fileName, tiffEncoder, encoderParams);
-                return FileSaveReturn.OK;
+                return FileSaveReturn.SaveOK;
             }
             else
             {
-                return FileSaveReturn.Cancel;
+                return FileSaveReturn.SaveCancel;
             }
         }
         /// <summary>
@@ -115,7 +115,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         /// </summary>
         /// <param name="image">a save target data</param>
         /// <param name="fileName">a save path</param>
-        /// <returns>as SaveFile(ref Bitmap, string); FileSaveReturn.Error when image has no data</returns>
+        /// <returns>as SaveFile(ref Bitmap, string); FileSaveReturn.SaveError when image has no data</returns>
         public override FileSaveReturn SaveFile(SaveImageParam image, string fileName)
         {
             if (image.IsData())
@@ -123,20 +123,20 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 Bitmap tmp = image.GetData();
                 return SaveFile(ref tmp, fileName);
             }
-            return FileSaveReturn.Error;
+            return FileSaveReturn.SaveError;
         }
         /// <summary>
         /// This method saves image in the TIFF file format by all page.
         /// </summary>
         /// <param name="images">save target data</param>
         /// <param name="fileName">save path</param>
-        /// <returns>as SaveFiles(ref Bitmap[], string); FileSaveReturn.Error when an image has no data</returns>
+        /// <returns>as SaveFiles(ref Bitmap[], string); FileSaveReturn.SaveError when an image has no data</returns>
         public override FileSaveReturn SaveFiles(SaveImageParam[] images, string fileName)
         {
             Bitmap[] tmp = new Bitmap[images.Length];
             for (int i = 0; i < images.Length; i++)
             {
-                if (!images[i].IsData()) return FileSaveReturn.Error;
+                if (!images[i].IsData()) return FileSaveReturn.SaveError;
                 tmp[i] = images[i].GetData();
             }
             return SaveFiles(ref tmp, fileName);
@@ -146,7 +146,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         /// </summary>
         /// <param name="bmpImages">save target data</param>
         /// <param name="fileName">save path</param>
-        /// <returns>if normal end type is of FileSaveReturn.OK, non normal is of FileSaveReturn.Cancel, abnormal end is of FileSaveReturn.Error</returns>
+        /// <returns>if normal end type is of FileSaveReturn.SaveOK, non normal is of FileSaveReturn.SaveCancel, abnormal end is of FileSaveReturn.SaveError</returns>
         public override FileSaveReturn SaveFiles(ref Bitmap[] bmpImages, string fileName)
         {
             // Both flags start false and are set while scanning; a mix of 1bpp and other pages
@@ -212,11 +212,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                         bmpImages[i].Save(saveFileName, tiffEncoder, encoderParams);
                     }
                 }
-                return FileSaveReturn.OK;
+                return FileSaveReturn.SaveOK;
             }
             else
             {
-                return FileSaveReturn.Cancel;
+                return FileSaveReturn.SaveCancel;
             }
         }
         /// <summary>
@@ -226,7 +226,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         /// <returns>FileSaveReturn</returns>
         public override FileSaveReturn SaveFilesUseEvent(string fileName)
         {
-            FileSaveReturn ret = FileSaveReturn.Error;
+            FileSaveReturn ret = FileSaveReturn.SaveError;
             // Both flags are true because the pages only arrive after the dialog closes, so every
             // compression option is offered.
             bool isMono = true;
@@ -259,7 +259,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                             OnRetrieveSaveImageEvent(e);
 
                             if (e.Canceled){
-                                ret = FileSaveReturn.Cancel;
+                                ret = FileSaveReturn.SaveCancel;
                                 break;
                             }
                             // A null image is skipped without ending the loop, so the loop stops
@@ -286,7 +286,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                             }
                             encoderParams.Dispose();
 
-                            if (!e.HasMorePage) { ret = FileSaveReturn.OK; break; }
+                            if (!e.HasMorePage) { ret = FileSaveReturn.SaveOK; break; }
                         }
                         // The flush also runs after a cancel, to close the pages written so far; if
                         // no image ever arrived, img is still null here and the exception is
@@ -296,12 +296,12 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                         img.SaveAdd(encoderParams);
                         // A cancel from inside the loop is kept; any other end is a success once
                         // the file is closed.
-                        if (ret != FileSaveReturn.Cancel) ret = FileSaveReturn.OK;
+                        if (ret != FileSaveReturn.SaveCancel) ret = FileSaveReturn.SaveOK;
                     }
                     catch (System.Exception ex)
                     {
                         StackTrace(ex);
-                        ret = FileSaveReturn.Error;
+                        ret = FileSaveReturn.SaveError;
                     }
                 }
                 else
@@ -318,7 +318,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                             OnRetrieveSaveImageEvent(e);
 
                             if (e.Canceled){
-                                ret = FileSaveReturn.Cancel;
+                                ret = FileSaveReturn.SaveCancel;
                                 break;
                             }
                             // In numbered mode a null image ends the loop instead of being
@@ -332,13 +332,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                             string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + "." + (ii).ToString("00000") + Path.GetExtension(fileName));
                             e.Image.Save(saveFileName, tiffEncoder, encoderParams);
                             e.Image.Dispose();
-                            if (!e.HasMorePage) { ret = FileSaveReturn.OK; break; }
+                            if (!e.HasMorePage) { ret = FileSaveReturn.SaveOK; break; }
                         }
                     }
                     catch (System.Exception ex)
                     {
                         StackTrace(ex);
-                        ret = FileSaveReturn.Error;
+                        ret = FileSaveReturn.SaveError;
                     }
                 }
                 // ret holds the result of either branch: OK, Cancel or Error.
@@ -346,7 +346,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             }
             else
             {
-                ret = FileSaveReturn.Cancel;
+                ret = FileSaveReturn.SaveCancel;
             }
             return ret;
         }

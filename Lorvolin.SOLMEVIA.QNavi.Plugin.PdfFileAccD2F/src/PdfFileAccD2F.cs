@@ -123,23 +123,23 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
         {
             // The single-call save methods always return Error; only the event-driven
             // SaveFilesUseEvent writes a file.
-            return QNaviCommon.FileSaveReturn.Error;
+            return QNaviCommon.FileSaveReturn.SaveError;
         }
         
         // 独自型引数により1ページだけ保存
         public override QNaviCommon.FileSaveReturn SaveFile(QNaviCommon.SaveImageParam image, string fileName)
         {
-            return QNaviCommon.FileSaveReturn.Error;
+            return QNaviCommon.FileSaveReturn.SaveError;
         }
         // 複数ページをまとめて保存
         public override QNaviCommon.FileSaveReturn SaveFiles(ref Bitmap[] bmpImages, string fileName)
         {
-            return QNaviCommon.FileSaveReturn.Error;
+            return QNaviCommon.FileSaveReturn.SaveError;
         }
         // 独自型引数により複数ページをまとめて保存
         public override QNaviCommon.FileSaveReturn SaveFiles(QNaviCommon.SaveImageParam[] images, string fileName)
         {
-            return QNaviCommon.FileSaveReturn.Error;
+            return QNaviCommon.FileSaveReturn.SaveError;
         }
         #endregion
 
@@ -158,7 +158,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
             using SavePdfDlg saveDlg = new SavePdfDlg(true, true);
             if (saveDlg.ShowDialog() != DialogResult.OK)
             {
-                return QNaviCommon.FileSaveReturn.Cancel;
+                return QNaviCommon.FileSaveReturn.SaveCancel;
             }
             FileAccPdfParam.CompressionType mono;
             switch (saveDlg.MonoCompression)
@@ -177,7 +177,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
 
         public QNaviCommon.FileSaveReturn SaveFilesUseEvent(string fileName, FileAccPdfParam param)
         {
-            QNaviCommon.FileSaveReturn fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+            QNaviCommon.FileSaveReturn fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveError;
             // One args object is reused for every page; Canceled, Image and HasMorePage are read
             // fresh after each retrieve event.
             var argImage = new QNaviCommon.RetrieveSaveImageEventArgs();
@@ -195,7 +195,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                 if(intPtr == IntPtr.Zero)
                 {
                     File.Delete(tmpFileName);
-                    return QNaviCommon.FileSaveReturn.Error;
+                    return QNaviCommon.FileSaveReturn.SaveError;
                 }
             }
             catch (Exception err)
@@ -204,7 +204,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                 // every early return.
                 StackTrace(err);
                 File.Delete(tmpFileName);
-                return QNaviCommon.FileSaveReturn.Error;
+                return QNaviCommon.FileSaveReturn.SaveError;
             }
 
             try
@@ -218,11 +218,11 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                     OnQuerySaveImageEvent(new QNaviCommon.QuerySaveImageEventArgs());
                     // ここで画像取得
                     OnRetrieveSaveImageEvent(argImage);
-                    // A cancel from the host counts as Success, so the pages written so far are
+                    // A cancel from the host counts as SaveOK, so the pages written so far are
                     // still closed and copied to fileName.
                     if (argImage.Canceled)
                     {
-                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.Success;
+                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveOK;
                         break;
                     }
                     if (argImage.Image != null)
@@ -247,7 +247,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                         if (!written)
                         {
                             _errMsg = SaveFilesEvent.ERRMSG_DialogUnknownErr;
-                            fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+                            fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveError;
                             break;
                         }
 
@@ -255,7 +255,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                         if (!argImage.HasMorePage)
                         {
                             // 全部終わった
-                            fileSaveReturnVal = QNaviCommon.FileSaveReturn.Success;
+                            fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveOK;
                             break;
                         }
                         // 以下ループ
@@ -263,7 +263,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                     else
                     {
                         _errMsg = SaveFilesEvent.ERRMSG_DialogNoImage;
-                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveError;
                         break;
                     }
                 }
@@ -272,7 +272,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
             {
                 StackTrace(err);
                 _errMsg = SaveFilesEvent.ERRMSG_DialogUnknownErr;
-                fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+                fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveError;
             }
             finally
             {
@@ -281,13 +281,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                 // was and the result is Error.
                 if (intPtr != IntPtr.Zero)
                 {
-                    if (D2FCloseFile(intPtr) && fileSaveReturnVal == QNaviCommon.FileSaveReturn.Success)
+                    if (D2FCloseFile(intPtr) && fileSaveReturnVal == QNaviCommon.FileSaveReturn.SaveOK)
                     {
                         File.Copy(tmpFileName, fileName, true);
                     }
                     else
                     {
-                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.Error;
+                        fileSaveReturnVal = QNaviCommon.FileSaveReturn.SaveError;
                     }
                     File.Delete(tmpFileName);
                 }
