@@ -12,7 +12,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// <summary>
         /// Defaults to the value given to the constructor. A handler may overwrite it.
         /// </summary>
-        FileSaveReturn _saveRetuen;
+        FileSaveReturn _saveReturn;
 
         /// <summary>
         /// 終了結果
@@ -21,12 +21,12 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         {
             get
             {
-                return _saveRetuen;
+                return _saveReturn;
             }
 
             set
             {
-                _saveRetuen = value;
+                _saveReturn = value;
             }
         }
 
@@ -36,7 +36,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// <param name="saveret"></param>
         public EndSaveImageEventArgs(FileSaveReturn saveret) : base()
         {
-            _saveRetuen = saveret;
+            _saveReturn = saveret;
         }
     }
 }

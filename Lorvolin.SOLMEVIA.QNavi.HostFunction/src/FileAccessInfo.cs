@@ -64,7 +64,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
             // Throws ApplicationException when the plugins folder beside this assembly is missing.
             ArrayList plugins = new ArrayList();
             //インタフェースの名前
-            string fileTypeName = typeof(IFileAccess).FullName;
+            string interfaceName = typeof(IFileAccess).FullName;
 
             //このアセンブリの置かれているフォルダを調べる
             string baseFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -91,7 +91,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
                         //型がクラスかどうか、publicか、抽象型出ないか調べる
                         if (t.IsClass && t.IsPublic && !t.IsAbstract)
                             //指定したクラスにインターフェイFileTypeを継承しているか
-                            if (t.GetInterface(fileTypeName) != null)
+                            if (t.GetInterface(interfaceName) != null)
                             {
                                 //プラグインとして追加
                                 plugins.Add(new FileAccessInfo(assemblyFile, t.FullName));

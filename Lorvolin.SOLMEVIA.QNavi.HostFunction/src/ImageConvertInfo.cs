@@ -61,7 +61,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
             // when no DLL matches.
             ArrayList plugins = new ArrayList();
             //インタフェースの名前
-            string fileTypeName = typeof(Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.IImageConvert).FullName;
+            string interfaceName = typeof(Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.IImageConvert).FullName;
 
             //このアセンブリの置かれているフォルダを調べる
             string baseFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -93,7 +93,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
                         //型がクラスかどうか、publicか、抽象型出ないか調べる
                         if (t.IsClass && t.IsPublic && !t.IsAbstract)
                             //指定したクラスがインターフェイスを継承しているか
-                            if (t.GetInterface(fileTypeName) != null)
+                            if (t.GetInterface(interfaceName) != null)
                             {
                                 //プラグインとして追加
                                 plugins.Add(new ImageConvertInfo(assemblyFile, t.FullName));

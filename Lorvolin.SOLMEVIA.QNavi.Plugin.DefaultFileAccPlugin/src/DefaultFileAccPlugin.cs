@@ -74,7 +74,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             this.numJpgQuality.Name = "numJpgQuality";
             this.numJpgQuality.Size = new System.Drawing.Size(51, 19);
             this.numJpgQuality.TabIndex = 2;
-            this.numJpgQuality.ValueChanged += new System.EventHandler(this.numericUpDown1_ValueChanged);
+            this.numJpgQuality.ValueChanged += new System.EventHandler(this.numJpgQuality_ValueChanged);
             // 
             // btnOK
             // 
@@ -170,7 +170,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             jpgQualty = barJpgQuality.Value;
         }
 
-        private void numericUpDown1_ValueChanged(object sender, System.EventArgs e)
+        private void numJpgQuality_ValueChanged(object sender, System.EventArgs e)
         {
             // NumericUpDown is decimal, but DecimalPlaces keeps its default of 0, so the int cast
             // drops nothing the user can type.
@@ -755,13 +755,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             for (int i = 0; i < bmpImages.Length; i++)
             {
                 //拡張子の前に５桁の番号を挿入
-                string fileName2 = Path.Combine(Path.GetDirectoryName(fileName), 
+                string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), 
                         Path.GetFileNameWithoutExtension(fileName)
                         + "." + ((int)(i + 1)).ToString("00000") 
                         + Path.GetExtension(fileName));
 
                 //指定ページを保存
-                bmpImages[i].Save(fileName2, GetSaveGDIImageFormat());
+                bmpImages[i].Save(saveFileName, GetSaveGDIImageFormat());
             }
             EndPublicMethod(null);
             return (FileSaveReturn.SaveOK);
@@ -783,13 +783,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 if (images[i].IsData() == true)
                 {
                     //拡張子の前に５桁の番号を挿入
-                    string fileName2 = Path.Combine(Path.GetDirectoryName(fileName), 
+                    string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), 
                             Path.GetFileNameWithoutExtension(fileName) + "."
                             + ((int)(i + 1)).ToString("00000") 
                             + Path.GetExtension(fileName));
 
                     //指定ページを保存
-                    images[i].GetData().Save(fileName2, GetSaveGDIImageFormat());
+                    images[i].GetData().Save(saveFileName, GetSaveGDIImageFormat());
                     // The result reflects only the last page processed; SaveOK means every page up
                     // to the end had data.
                     result = FileSaveReturn.SaveOK;
@@ -849,13 +849,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                     if (retrieveArgs.Image != null)
                     {
                         //拡張子の前に５桁の番号を挿入
-                        string fileName2 = Path.Combine(Path.GetDirectoryName(fileName), 
+                        string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), 
                                 Path.GetFileNameWithoutExtension(fileName) 
                                 + "." 
                                 + ((int)pageCount).ToString("00000") 
                                 + Path.GetExtension(fileName));
                         //指定ページを保存
-                        retrieveArgs.Image.Save(fileName2, GetSaveGDIImageFormat());
+                        retrieveArgs.Image.Save(saveFileName, GetSaveGDIImageFormat());
                         // HasMorePage keeps the loop going to the next number; once it is false
                         // after a saved page, the run ends with SaveOK.
                         if (retrieveArgs.HasMorePage == true)

@@ -182,7 +182,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             this.cmbColorType.Name = "cmbColorType";
             this.cmbColorType.Size = new System.Drawing.Size(218, 20);
             this.cmbColorType.TabIndex = 0;
-            this.cmbColorType.SelectedIndexChanged += new System.EventHandler(this.comboBox2_SelectedIndexChanged);
+            this.cmbColorType.SelectedIndexChanged += new System.EventHandler(this.cmbColorType_SelectedIndexChanged);
             // 
             // numJpgQuality
             // 
@@ -190,7 +190,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             this.numJpgQuality.Name = "numJpgQuality";
             this.numJpgQuality.Size = new System.Drawing.Size(51, 19);
             this.numJpgQuality.TabIndex = 10;
-            this.numJpgQuality.ValueChanged += new System.EventHandler(this.numericUpDown1_ValueChanged);
+            this.numJpgQuality.ValueChanged += new System.EventHandler(this.numJpgQuality_ValueChanged);
             // 
             // barJpgQuality
             // 
@@ -395,7 +395,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             this.jpgQualty = barJpgQuality.Value;
         }
 
-        private void numericUpDown1_ValueChanged(object sender, EventArgs e)
+        private void numJpgQuality_ValueChanged(object sender, EventArgs e)
         {
             // NumericUpDown and TrackBar share the 0 to 100 range, so this cast always yields a
             // valid bar value.
@@ -403,7 +403,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             this.jpgQualty = barJpgQuality.Value;
         }
 
-        private void comboBox2_SelectedIndexChanged(object sender, EventArgs e)
+        private void cmbColorType_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Same rule as in the constructor, so the quality controls follow the colour choice
             // when the user changes it.

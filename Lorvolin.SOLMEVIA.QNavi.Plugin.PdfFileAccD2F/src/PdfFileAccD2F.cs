@@ -53,9 +53,9 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
         internal static extern IntPtr D2FOpenFile(string filePath, D2F_FILE_TYPE fileType, 
                                                   int comp1, int comp8, int comp24);
         [DllImport("D2F.DLL", EntryPoint = "D2FWritePageFileToFile", SetLastError = true)]
-        internal static extern bool D2FWritePageFileToFile(IntPtr intPtr, string imgFile);
+        internal static extern bool D2FWritePageFileToFile(IntPtr handle, string imgFile);
         [DllImport("D2F.DLL", EntryPoint = "D2FCloseFile", SetLastError = true)]
-        internal static extern bool D2FCloseFile(IntPtr intPtr);
+        internal static extern bool D2FCloseFile(IntPtr handle);
         [DllImport("D2F.DLL", EntryPoint = "D2FSetDLLPath", CharSet = CharSet.Ansi, SetLastError = true)]
         internal static extern bool D2FSetDLLPath(string dllPath);
         #endregion
@@ -184,15 +184,15 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
             
             // 保存用のキャッシュファイル
             var tmpFileName = Path.GetTempFileName();
-            IntPtr intPtr = IntPtr.Zero;
+            IntPtr handle = IntPtr.Zero;
             // 保存ファイルを開く
             try
             {
                 // The native file is opened on the temp path, not on fileName; the result is
                 // copied to fileName only after D2FCloseFile succeeds. Mono compression goes as
                 // comp1, while JPEG quality is passed for both comp8 and comp24.
-                intPtr = D2FOpenFile(tmpFileName, D2F_FILE_TYPE.PDF, (int)param.MonoCompression, param.JpegCompressibility, param.JpegCompressibility);
-                if(intPtr == IntPtr.Zero)
+                handle = D2FOpenFile(tmpFileName, D2F_FILE_TYPE.PDF, (int)param.MonoCompression, param.JpegCompressibility, param.JpegCompressibility);
+                if(handle == IntPtr.Zero)
                 {
                     File.Delete(tmpFileName);
                     return QNaviCommon.FileSaveReturn.SaveError;
@@ -231,12 +231,12 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                         var tmpImageFileName = Path.GetTempFileName();
                         // Every page goes to the converter as a JPEG temp file, whatever the
                         // source pixel format; a landscape page is turned upright first.
-                        using (Bitmap portrait = getPortraitImage(argImage.Image, argImage.IsLandscape))
+                        using (Bitmap portrait = GetPortraitImage(argImage.Image, argImage.IsLandscape))
                         {
                             portrait.Save(tmpImageFileName, ImageFormat.Jpeg);
                         }
                         // A page the converter fails to write ends the save with Error.
-                        bool written = D2FWritePageFileToFile(intPtr, tmpImageFileName);
+                        bool written = D2FWritePageFileToFile(handle, tmpImageFileName);
 
                         // The plugin disposes the bitmap the host handed over, so the host must
                         // not use argImage.Image after this event.
@@ -279,9 +279,9 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
                 // Close and copy run only when the open succeeded. An existing fileName is
                 // replaced only by a save that succeeded and closed; otherwise it is left as it
                 // was and the result is Error.
-                if (intPtr != IntPtr.Zero)
+                if (handle != IntPtr.Zero)
                 {
-                    if (D2FCloseFile(intPtr) && fileSaveReturnVal == QNaviCommon.FileSaveReturn.SaveOK)
+                    if (D2FCloseFile(handle) && fileSaveReturnVal == QNaviCommon.FileSaveReturn.SaveOK)
                     {
                         File.Copy(tmpFileName, fileName, true);
                     }
@@ -345,7 +345,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
         /// Returns a copy of image, rotated 270 degrees when isLandscape is true; null in gives
         /// null out.
         /// </summary>
-        private System.Drawing.Bitmap getPortraitImage(System.Drawing.Image image, bool isLandscape)
+        private System.Drawing.Bitmap GetPortraitImage(System.Drawing.Image image, bool isLandscape)
         {
             System.Drawing.Bitmap bmpImage = null;
 
