@@ -113,7 +113,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// <returns></returns>
         public static List<FileAccessInfo> FindPluginsList()
         {
-            FileAccessInfo[] plugInArray = Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.FileAccessInfo.FindPlugins();
+            FileAccessInfo[] plugInArray = FindPlugins();
             List<FileAccessInfo> plugInList = new List<FileAccessInfo>();
             // Capacity is set ahead so the copy loop never grows the list.
             plugInList.Capacity = plugInArray.Length;

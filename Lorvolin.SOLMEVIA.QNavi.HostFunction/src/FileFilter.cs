@@ -87,9 +87,9 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// <summary>
         /// For NONE both fields stay null, so DotExtension gives "." and Filter gives "|*.".
         /// </summary>
-        public FileFilter(string name, Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.FileAccessType type)
+        public FileFilter(string name, FileAccessType type)
         {
-            if ( type != Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.FileAccessType.NONE)
+            if ( type != FileAccessType.NONE)
             {
                 // Uses the enum member name: PDF gives "pdf", and the name becomes e.g.
                 // "PDF(*.pdf)". A combined flag value would give text like "jpg, bmp".

@@ -54,20 +54,20 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// ｐｌｕｇｉｎフォルダ直下のインターフェイスを継承するクラスを返す
         /// </summary>
         /// <returns></returns>
-        public static Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.ImageConvertInfo[] FindPlugins()
+        public static ImageConvertInfo[] FindPlugins()
         {
             // Collects every public, concrete class in any DLL under the plugins folder that
             // implements IImageConvert. Throws when the folder is missing; returns an empty array
             // when no DLL matches.
             ArrayList plugins = new ArrayList();
             //インタフェースの名前
-            string interfaceName = typeof(Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.IImageConvert).FullName;
+            string interfaceName = typeof(IImageConvert).FullName;
 
             //このアセンブリの置かれているフォルダを調べる
-            string baseFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string baseFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             //sub Folder
-            baseFolder = System.IO.Path.Combine(baseFolder, "plugins");
+            baseFolder = Path.Combine(baseFolder, "plugins");
 
             // The folder must sit beside this assembly, not beside the running executable or the
             // working directory.
@@ -111,7 +111,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon
         /// ファイルタイプインスタンス生成
         /// </summary>
         /// <returns></returns>
-        public Lorvolin.SOLMEVIA.QNavi.HostFunction.QNaviCommon.IImageConvert CreateInstance()
+        public IImageConvert CreateInstance()
         {
             // Loads the assembly again by path rather than reusing the loaded one. Any load,
             // create or cast failure gives null, so callers must check for null.
