@@ -154,9 +154,9 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             barJpgQuality.SmallChange =  1;
             barJpgQuality.TickFrequency = 10;
 
-            numJpgQuality.Maximum = (decimal)100;
-            numJpgQuality.Minimum = (decimal)0;
-            numJpgQuality.Value   = (decimal)jpgQualty;
+            numJpgQuality.Maximum = 100;
+            numJpgQuality.Minimum = 0;
+            numJpgQuality.Value   = jpgQualty;
 
             CenterToParent();
         }
@@ -164,9 +164,8 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         private void barJpgQuality_Scroll(object sender, System.EventArgs e)
         {
             // Each control sets the other, which raises that control's own event in turn. The loop
-            // stops because assigning an equal Value raises no further change. Both controls are
-            // limited to 0..100, so the casts cannot overflow.
-            numJpgQuality.Value = (decimal)barJpgQuality.Value;
+            // stops because assigning an equal Value raises no further change.
+            numJpgQuality.Value = barJpgQuality.Value;
             jpgQualty = barJpgQuality.Value;
         }
 
@@ -757,7 +756,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                 //拡張子の前に５桁の番号を挿入
                 string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), 
                         Path.GetFileNameWithoutExtension(fileName)
-                        + "." + ((int)(i + 1)).ToString("00000") 
+                        + "." + (i + 1).ToString("00000") 
                         + Path.GetExtension(fileName));
 
                 //指定ページを保存
@@ -785,7 +784,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                     //拡張子の前に５桁の番号を挿入
                     string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), 
                             Path.GetFileNameWithoutExtension(fileName) + "."
-                            + ((int)(i + 1)).ToString("00000") 
+                            + (i + 1).ToString("00000") 
                             + Path.GetExtension(fileName));
 
                     //指定ページを保存
@@ -852,7 +851,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                         string saveFileName = Path.Combine(Path.GetDirectoryName(fileName), 
                                 Path.GetFileNameWithoutExtension(fileName) 
                                 + "." 
-                                + ((int)pageCount).ToString("00000") 
+                                + pageCount.ToString("00000") 
                                 + Path.GetExtension(fileName));
                         //指定ページを保存
                         retrieveArgs.Image.Save(saveFileName, GetSaveGDIImageFormat());

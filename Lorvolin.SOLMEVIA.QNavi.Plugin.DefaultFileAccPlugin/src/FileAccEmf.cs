@@ -123,9 +123,6 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
 			g.Dispose();
 			emf.Dispose();
 
-			//デバッグ用記述
-			Metafile meta = new Metafile(_filename);
-
 			return bmp;
 		}
 

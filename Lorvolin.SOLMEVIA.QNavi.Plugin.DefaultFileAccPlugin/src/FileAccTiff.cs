@@ -165,7 +165,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
             using SaveTiffDlg saveDlg = new SaveTiffDlg(isMono, isColor);
             // Only more than one image can be saved as a single multi-page file; a single image is
             // always written on its own.
-            saveDlg.MultiPageFlag = bmpImages.Length>1 ? true : false;
+            saveDlg.MultiPageFlag = bmpImages.Length>1;
             if (saveDlg.ShowDialog() == DialogResult.OK)
             {
                 long jpgQualty = saveDlg.jpgQualty;
@@ -472,13 +472,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
                     encParams.Param[0] = new EncoderParameter(Encoder.ColorDepth, GetColorDepth(pix));
                     // The compression choice is an EncoderValue, passed as its numeric value in a
                     // long parameter as the Compression encoder requires.
-                    encParams.Param[1] = new EncoderParameter(Encoder.Compression, (long)(int)encValue);
+                    encParams.Param[1] = new EncoderParameter(Encoder.Compression, (long)encValue);
                 }
                 else
                 {
                     encParams = new EncoderParameters(3);
                     encParams.Param[0] = new EncoderParameter(Encoder.ColorDepth, GetColorDepth(pix));
-                    encParams.Param[1] = new EncoderParameter(Encoder.Compression, (long)(int)encValue);
+                    encParams.Param[1] = new EncoderParameter(Encoder.Compression, (long)encValue);
                     encParams.Param[2] = new EncoderParameter(Encoder.SaveFlag, pageType == TIFF_PAGE_TYPE.MultiTopPage ? (long)EncoderValue.MultiFrame : (long)EncoderValue.FrameDimensionPage);
                 }
             }

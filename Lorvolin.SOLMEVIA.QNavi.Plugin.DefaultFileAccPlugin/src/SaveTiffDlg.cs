@@ -20,13 +20,13 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.DefaultFileAccPlugin
         {
             unknown = 0,
             none = 1,
-            jpeg = 1 * 2,
-            jpeg_old = 1 * 3,
-            packbits = 1 * 4,
-            lzw = 1 * 16,
-            mh = 1 * 32,
-            mr = 1 * 48,
-            mmr = 1 * 64,
+            jpeg = 2,
+            jpeg_old = 3,
+            packbits = 4,
+            lzw = 0x10,
+            mh = 0x20,
+            mr = 0x30,
+            mmr = 0x40,
         }
         int _qualty = 80;
         string CompressionNone = "none";

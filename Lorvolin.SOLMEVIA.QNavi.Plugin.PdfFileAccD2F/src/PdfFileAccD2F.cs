@@ -214,7 +214,7 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
 
                 // Pages are requested at most 999 times; if the host keeps reporting more pages,
                 // the loop ends there with Error and fileName is not written.
-                for(int pageNumber=1; pageNumber <= 999; ++pageNumber){
+                for(int pageNumber=1; pageNumber <= MAX_SAVE_PAGES; ++pageNumber){
                     OnQuerySaveImageEvent(new QNaviCommon.QuerySaveImageEventArgs());
                     // ここで画像取得
                     OnRetrieveSaveImageEvent(argImage);
@@ -367,8 +367,6 @@ namespace Lorvolin.SOLMEVIA.QNavi.Plugin.PdfFileAccD2F {
         /// </summary>
         private string GetCurrentDllPath()
         {
-            var path1 = Application.StartupPath;
-            var path2 = Path.GetTempPath();
             var currentDirDll = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
             currentDirDll = Path.GetDirectoryName(currentDirDll);
             currentDirDll = currentDirDll.Substring(6);
